@@ -341,29 +341,38 @@ namespace SOLNOTEC.Support
                                     return;
                                 }
 
-                                _timer = new Timer(incrementTimer)
+                                // The second step comes when startTimer elapses; at a limit the
+                                // repeating timer never starts.
+                                if (!step(b))
                                 {
-                                    AutoReset = true
-                                };
+                                    stopTimer();
+                                }
+                                else
                                 {
-                                    _timer.Elapsed += (o2, e2) =>
+                                    _timer = new Timer(incrementTimer)
                                     {
-                                        lock (_lock)
-                                        {
-                                            if (generation != _generation)
-                                            {
-                                                return;
-                                            }
-
-                                            if (!step(b))
-                                            {
-                                                stopTimer();
-                                            }
-                                        }
-
-                                        deliver();
+                                        AutoReset = true
                                     };
-                                    _timer.Start();
+                                    {
+                                        _timer.Elapsed += (o2, e2) =>
+                                        {
+                                            lock (_lock)
+                                            {
+                                                if (generation != _generation)
+                                                {
+                                                    return;
+                                                }
+
+                                                if (!step(b))
+                                                {
+                                                    stopTimer();
+                                                }
+                                            }
+
+                                            deliver();
+                                        };
+                                        _timer.Start();
+                                    }
                                 }
                             }
 
