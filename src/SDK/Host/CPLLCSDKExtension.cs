@@ -306,7 +306,7 @@ namespace SOLNOTEC.SDK.Host
         /// <summary>
         /// Establish the ApplyConfigurationItems method.
         /// </summary>
-        protected void establishConfiguration(DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc func)
+        protected override void establishConfiguration(DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc func)
         {
             onConsole?.Invoke("establishConfiguration");
             // No third party without logging any more.
