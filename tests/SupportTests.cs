@@ -28,7 +28,7 @@ namespace SOLNOTEC.Tests
 
         private static (SOLNOTECAnalog, List<ushort>) analog(ushort min, ushort max, ushort value)
         {
-            var a = new SOLNOTECAnalog { Min = min, Max = max, startTimer = 100, incrementTimer = 400, uShortValue = value };
+            var a = new SOLNOTECAnalog { Min = min, Max = max, startTimer = 100, incrementTimer = 600, uShortValue = value };
             var seen = new List<ushort>();
             a.onAnalog += v => { lock (seen) seen.Add(v); };
             return (a, seen);
@@ -42,19 +42,20 @@ namespace SOLNOTEC.Tests
         [Fact]
         public void HeldRaiseAndLowerStepAtOnceThenAfterStartThenRepeatUntilTheLimit()
         {
-            var (up, upSeen) = analog(0, 4, 0);
-            var (down, downSeen) = analog(3, 100, 6);
+            var (up, upSeen) = analog(0, 3, 0);
+            var (down, downSeen) = analog(4, 100, 7);
             up.Raise(true);
             down.Lower(true);
             Assert.Equal(new ushort[] { 1 }, copy(upSeen));
-            Assert.Equal(new ushort[] { 5 }, copy(downSeen));
-            Thread.Sleep(250);
+            Assert.Equal(new ushort[] { 6 }, copy(downSeen));
+            // The second step comes after startTimer, well before startTimer + incrementTimer.
+            Assert.True(WaitFor(() => copy(upSeen).Length == 2 && copy(downSeen).Length == 2, 500));
             Assert.Equal(new ushort[] { 1, 2 }, copy(upSeen));
-            Assert.Equal(new ushort[] { 5, 4 }, copy(downSeen));
-            Assert.True(WaitFor(() => up.uShortValue == 4 && down.uShortValue == 3));
-            Thread.Sleep(500);
-            Assert.Equal(new ushort[] { 1, 2, 3, 4 }, copy(upSeen));
-            Assert.Equal(new ushort[] { 5, 4, 3 }, copy(downSeen));
+            Assert.Equal(new ushort[] { 6, 5 }, copy(downSeen));
+            Assert.True(WaitFor(() => up.uShortValue == 3 && down.uShortValue == 4));
+            Thread.Sleep(800);
+            Assert.Equal(new ushort[] { 1, 2, 3 }, copy(upSeen));
+            Assert.Equal(new ushort[] { 6, 5, 4 }, copy(downSeen));
 
             var (held, heldSeen) = analog(0, 1000, 0);
             held.Raise(true);

@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Threading;
+using Crestron.DeviceDrivers.SDK;
+using CrestronDB.Shared;
+using SOLNOTEC.SDK.Device;
+using SOLNOTEC.SDK.Logic.MotionBuffer;
 using SOLNOTEC.Support;
 
 namespace SOLNOTEC.Examples.Support
@@ -25,6 +29,14 @@ namespace SOLNOTEC.Examples.Support
             SOLNOTECFile.WriteAtomic(dir, "state.txt", "on");
             SOLNOTECFile.SetFlag(dir, "debug", true);
             Console.WriteLine("files: " + string.Join(", ", SOLNOTECFile.List(dir)));
+
+            // An interlocked button list on the UI of an extension that owns it.
+            using var owner = new Extension(new DriverControllerCreationArgs { DriverDataDirectoryPath = dir }, new DriverImplementationResources());
+            owner.PropertyChangeTracker.PropertyChanged += (key, value) => Console.WriteLine($"property {key} = {value}");
+            var fan = new CPLLCSDKDeviceListInterlock(owner, new SOLNOTECListButtonsDevice { Name = "Fan", coverType = "Fan" }, "Mode", 2);
+            fan.setMode("Low");
+            fan.setMode("High");
+            Console.WriteLine($"current mode: {fan.Current}");
         }
     }
 }
