@@ -35,7 +35,7 @@ namespace SOLNOTEC.SDK.Extension
         /// <summary>
         /// The state, for the log.
         /// </summary>
-        public string dnh()
+        public string stateText()
         {
             return State ? "enabled" : "disabled";
         }
@@ -45,7 +45,7 @@ namespace SOLNOTEC.SDK.Extension
             {
                 State = state;
                 _owner.isEnabled = state;
-                onConsole?.Invoke($"{Id} {dnh()}");
+                onConsole?.Invoke($"{Id} {stateText()}");
                 ((SOLNOTECProperty<string>)_owner.Properties[_key]).Value = state ? CPLLCSDKUIX.iOpen : CPLLCSDKUIX.iClose;
                 onValueChanged?.Invoke(state);
             }

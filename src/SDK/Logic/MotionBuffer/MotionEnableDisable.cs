@@ -22,7 +22,7 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
         {
             // State is read before toggling, so the log shows the current value and not the
             // target.
-            onConsole?.Invoke($"{Id} is {dnh()}, being toggled to {State}");
+            onConsole?.Invoke($"{Id} is {stateText()}, being toggled to {State}");
             handleState(!State);
         }
         #endregion
