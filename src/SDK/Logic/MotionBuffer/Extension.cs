@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.Expection;
 using SOLNOTEC.SDK.Extension;
@@ -17,16 +18,15 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
     /// Motion Buffer extension: passes motion press and release actions on as events while licensed
     /// and enabled, and shows its state on a tile.
     /// </summary>
-    public class Extension : SOLNOTEC.SDK.Host.CPLLCSDKExtension
+    public class Extension : CPLLCSDKExtension
     {
         #region Private members
-        private SOLNOTEC.SDK.Logic.MotionBuffer.MotionEnableDisable _enableDisable;
+        private MotionEnableDisable _enableDisable;
         private string _state = string.Empty;
         #endregion
 
         #region Constructors
-        public
-            Extension(DriverControllerCreationArgs args, DriverImplementationResources resources)
+        public Extension(DriverControllerCreationArgs args, DriverImplementationResources resources)
             : base(args, resources, createDevice(), createSettings(), "Motion Buffer")
         {
             try
@@ -62,9 +62,9 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
         /// Create a no license device.
         /// </summary>
         /// <returns></returns>
-        private static SOLNOTEC.BaseClass.SOLNOTECBaseDevice createDevice()
+        private static SOLNOTECBaseDevice createDevice()
         {
-            return new SOLNOTEC.BaseClass.SOLNOTECBaseDevice()
+            return new SOLNOTECBaseDevice()
             {
                 Name = "Motion Buffer",
                 URL = "https://docs.example/guides/motionbuffer"
@@ -137,7 +137,7 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
         /// <param name="values"></param>
         /// <returns></returns>
         protected override ConfigurationItemErrors ApplyConfigurationItems(DataDrivenConfigurationController.ApplyConfigurationAction action, string stepId,
-            System.Collections.Generic.IDictionary<string, DriverEntityValue?> values)
+            IDictionary<string, DriverEntityValue?> values)
         {
             try
             {
@@ -157,7 +157,7 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
                     initializeEvents();
                     // The definition-changed event is raised after actions and events are rebuilt,
                     // so the host sees the new set.
-                    base.RaiseDefinitionChangedEvent();
+                    RaiseDefinitionChangedEvent();
                     updateDefinition();
                     // onEnd runs last, so the licence-expired check sees a complete setup.
                     onEnd();
@@ -180,23 +180,23 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
             _enableDisable.establishActions();
             // Existing actions are removed first so that reapplying the configuration does not
             // attach the handlers twice.
-            SOLNOTECAction.Remove(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aToggleVisibility);
-            SOLNOTECAction.Remove(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionPress);
-            SOLNOTECAction.Remove(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionRelease);
-            SOLNOTECAction.UI(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aToggleVisibility).onExecuted += onToggleVisibility;
-            SOLNOTECAction.SQ(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionPress,
-                    SOLNOTEC.SDK.Extension.CPLLCSDKUIX.sTrigMotionPress).onExecuted +=
+            SOLNOTECAction.Remove(this, CPLLCSDKUIX.aToggleVisibility);
+            SOLNOTECAction.Remove(this, CPLLCSDKUIX.aMotionPress);
+            SOLNOTECAction.Remove(this, CPLLCSDKUIX.aMotionRelease);
+            SOLNOTECAction.UI(this, CPLLCSDKUIX.aToggleVisibility).onExecuted += onToggleVisibility;
+            SOLNOTECAction.SQ(this, CPLLCSDKUIX.aMotionPress,
+                    CPLLCSDKUIX.sTrigMotionPress).onExecuted +=
                 onMotionPress;
-            SOLNOTECAction.SQ(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionRelease,
-                    SOLNOTEC.SDK.Extension.CPLLCSDKUIX.sTrigMotionRelease).onExecuted +=
+            SOLNOTECAction.SQ(this, CPLLCSDKUIX.aMotionRelease,
+                    CPLLCSDKUIX.sTrigMotionRelease).onExecuted +=
                 onMotionRelease;
         }
         /// <summary>
-        /// This callback is for UI visibility opn the touch panel.
+        /// This callback is for UI visibility on the touch panel.
         /// </summary>
         /// <param name="i"></param>
         /// <param name="e"></param>
-        private void onToggleVisibility(string i, System.Collections.Generic.IDictionary<string, DriverEntityValue> e)
+        private void onToggleVisibility(string i, IDictionary<string, DriverEntityValue> e)
         {
             _enableDisable.toggle();
         }
@@ -205,20 +205,20 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
         /// </summary>
         /// <param name="i"></param>
         /// <param name="e"></param>
-        private void onMotionPress(string i, System.Collections.Generic.IDictionary<string, DriverEntityValue> e)
+        private void onMotionPress(string i, IDictionary<string, DriverEntityValue> e)
         {
-            motionState(SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionPress,
-                SOLNOTEC.SDK.Extension.CPLLCSDKUIX.sTrigMotionPress);
+            motionState(CPLLCSDKUIX.aMotionPress,
+                CPLLCSDKUIX.sTrigMotionPress);
         }
         /// <summary>
         /// This is the TP test to set off.
         /// </summary>
         /// <param name="i"></param>
         /// <param name="e"></param>
-        private void onMotionRelease(string i, System.Collections.Generic.IDictionary<string, DriverEntityValue> e)
+        private void onMotionRelease(string i, IDictionary<string, DriverEntityValue> e)
         {
-            motionState(SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionRelease,
-                SOLNOTEC.SDK.Extension.CPLLCSDKUIX.sTrigMotionRelease);
+            motionState(CPLLCSDKUIX.aMotionRelease,
+                CPLLCSDKUIX.sTrigMotionRelease);
         }
         /// <summary>
         /// Set up the SOLNOTECEvents.
@@ -229,14 +229,14 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
             _enableDisable.establishEvents();
             // Events are removed and recreated, so each configuration pass replaces the previous
             // set.
-            SOLNOTECEvent.Remove(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionPress);
-            SOLNOTECEvent.Remove(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionRelease);
-            Events[SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionPress] =
-                new SOLNOTECEvent(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionPress,
-                    SOLNOTEC.SDK.Extension.CPLLCSDKUIX.sTrigMotionPress, true);
-            Events[SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionRelease] =
-                new SOLNOTECEvent(this, SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aMotionRelease,
-                    SOLNOTEC.SDK.Extension.CPLLCSDKUIX.sTrigMotionRelease, true);
+            SOLNOTECEvent.Remove(this, CPLLCSDKUIX.aMotionPress);
+            SOLNOTECEvent.Remove(this, CPLLCSDKUIX.aMotionRelease);
+            Events[CPLLCSDKUIX.aMotionPress] =
+                new SOLNOTECEvent(this, CPLLCSDKUIX.aMotionPress,
+                    CPLLCSDKUIX.sTrigMotionPress, true);
+            Events[CPLLCSDKUIX.aMotionRelease] =
+                new SOLNOTECEvent(this, CPLLCSDKUIX.aMotionRelease,
+                    CPLLCSDKUIX.sTrigMotionRelease, true);
         }
         /// <summary>
         /// This conditionally handles the actual touch panel action.
@@ -313,11 +313,11 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
             // otherwise the last trigger state.
             string state = (!isEnabled) ? "Disabled" : _state == string.Empty ? "Waiting" : _state;
             // Batching lets the panel get all four property changes as one update.
-            using (base.PropertyChangeTracker.StartBatchedUpdate(false))
+            using (PropertyChangeTracker.StartBatchedUpdate(false))
             {
                 ((SOLNOTECProperty<string>)Properties["PwrOn"]).Value = isEnabled
-                    ? SOLNOTEC.SDK.Extension.CPLLCSDKUIX.iOpen
-                    : SOLNOTEC.SDK.Extension.CPLLCSDKUIX.iClose;
+                    ? CPLLCSDKUIX.iOpen
+                    : CPLLCSDKUIX.iClose;
                 ((SOLNOTECProperty<string>)Properties["ClickMe"]).Value = string.Empty;
                 ((SOLNOTECProperty<string>)Properties["EdgeText"]).Value = Settings.uiTitle;
                 ((SOLNOTECProperty<string>)Properties["PageTitle"]).Value = state;
@@ -339,10 +339,10 @@ namespace SOLNOTEC.SDK.Logic.MotionBuffer
         private string uiDefinition()
         {
             onConsole?.Invoke($"{_module} sdkl");
-            return SOLNOTEC.SDK.Extension.CPLLCSDKUIX.uiHeader(false, true, true, true, false)
-                   + SOLNOTEC.SDK.Extension.CPLLCSDKUIX.uiPageBegin(SOLNOTEC.SDK.Extension.CPLLCSDKUIX.aToggleVisibility)
-                   + SOLNOTEC.SDK.Extension.CPLLCSDKUIX.uiPageEnd()
-                   + SOLNOTEC.SDK.Extension.CPLLCSDKUIX.uiFooter();
+            return CPLLCSDKUIX.uiHeader(false, true, true, true, false)
+                   + CPLLCSDKUIX.uiPageBegin(CPLLCSDKUIX.aToggleVisibility)
+                   + CPLLCSDKUIX.uiPageEnd()
+                   + CPLLCSDKUIX.uiFooter();
         }
         /// <summary>
         /// Update UI with its current definition.
