@@ -16,14 +16,14 @@ namespace SOLNOTEC.SDK.Host
     /// Base for extensions: sets up logging, the debug switch and the licence before any subclass
     /// code runs, and forwards licence and debug changes to overridable hooks.
     /// </summary>
-    public class CPLLCSDKExtension : SOLNOTEC.SDK.Extension.CPLLCSDKExtensionBase
+    public class CPLLCSDKExtension : CPLLCSDKExtensionBase
     {
         #region Private members
         private SOLNOTEC.License.LicenseKey _license;
-        private SOLNOTEC.License.SOLNOTECDebugSwitch _debugSwitch;
+        private SOLNOTECDebugSwitch _debugSwitch;
         private bool _isLicenseManager;
         private bool _useNativePools;
-        private SOLNOTEC.Support.SOLNOTECPolling _polling;
+        private SOLNOTECPolling _polling;
         #endregion
         #region Constructors
         /// <summary>
@@ -35,14 +35,14 @@ namespace SOLNOTEC.SDK.Host
         protected CPLLCSDKExtension(
             DriverControllerCreationArgs args,
             DriverImplementationResources resources,
-            SOLNOTEC.BaseClass.SOLNOTECBaseDevice device,
+            SOLNOTECBaseDevice device,
             CPLLCSDKDeviceSettings settings,
             string module)
             : base(args, resources, "V(ObjectiveC)")
         {
             // Registered before the try block, so polling is tied to this instance even if
             // construction later throws; Dispose releases it.
-            SOLNOTEC.Support.SOLNOTECPolling.ambient = this;
+            SOLNOTECPolling.ambient = this;
             try
             {
                 Entity = this;
@@ -89,18 +89,18 @@ namespace SOLNOTEC.SDK.Host
         	return;
         }
 
-        internal SOLNOTEC.License.SOLNOTECDebugSwitch getDebugSwitch()
+        internal SOLNOTECDebugSwitch getDebugSwitch()
         {
         	return this._debugSwitch;
         }
 
-        internal void setDebugSwitch(SOLNOTEC.License.SOLNOTECDebugSwitch value)
+        internal void setDebugSwitch(SOLNOTECDebugSwitch value)
         {
         	this._debugSwitch = value;
         	return;
         }
 
-        internal SOLNOTEC.Support.SOLNOTECLogger getLogger()
+        internal SOLNOTECLogger getLogger()
         {
         	return this.getDebugSwitch().Logger;
         }
@@ -144,7 +144,7 @@ namespace SOLNOTEC.SDK.Host
             getLicense()?.Dispose();
             getDebugSwitch()?.Dispose();
             _polling?.Dispose();
-            SOLNOTEC.Support.SOLNOTECPolling.release(this);
+            SOLNOTECPolling.release(this);
             base.Dispose();
         }
         /// <summary>
@@ -329,13 +329,13 @@ namespace SOLNOTEC.SDK.Host
                     return false;
                 }
 
-                if (!System.IO.File.Exists(System.IO.Path.Combine(d, SOLNOTEC.SDK.Extension.CPLLCSDKDeviceSettings.kUseNativePoolsFile)))
+                if (!System.IO.File.Exists(System.IO.Path.Combine(d, CPLLCSDKDeviceSettings.kUseNativePoolsFile)))
                 {
                     return false;
                 }
 
                 // Needs host version 4.14 or later; below that the flag file is ignored.
-                return SOLNOTEC.License.SOLNOTECHomeVersion.atLeast(4, 14);
+                return SOLNOTECHomeVersion.atLeast(4, 14);
             }
             catch (Exception)
             {
@@ -357,13 +357,13 @@ namespace SOLNOTEC.SDK.Host
                     return;
                 }
 
-                string path = System.IO.Path.Combine(d, SOLNOTEC.SDK.Extension.CPLLCSDKDeviceSettings.kUseNativePoolsFile);
+                string path = System.IO.Path.Combine(d, CPLLCSDKDeviceSettings.kUseNativePoolsFile);
                 bool exists = System.IO.File.Exists(path);
                 // The file's presence is the flag; its contents are not read here.
                 if (b && (!exists))
                 {
-                    SOLNOTEC.Support.SOLNOTECFile.WriteAtomic(d, SOLNOTEC.SDK.Extension.CPLLCSDKDeviceSettings.kUseNativePoolsFile,
-                        SOLNOTEC.SDK.Extension.CPLLCSDKDeviceSettings.kUseNativePoolsOff);
+                    SOLNOTECFile.WriteAtomic(d, CPLLCSDKDeviceSettings.kUseNativePoolsFile,
+                        CPLLCSDKDeviceSettings.kUseNativePoolsOff);
                 }
 
                 // The non-short-circuit & still gives the right result here because both operands
