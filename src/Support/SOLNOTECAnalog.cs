@@ -50,31 +50,29 @@ namespace SOLNOTEC.Support
         }
         #endregion
         #region Events
-        public event SOLNOTEC.Support.SOLNOTECAnalogChanged onAnalog;
+        public event SOLNOTECAnalogChanged onAnalog;
         #endregion
         #region Accessors
         public ushort Min
         {
             get
             {
-        		return this._min;
+                return this._min;
             }
             set
             {
-            	this._min = value;
-            	return;
+                this._min = value;
             }
         }
         public ushort Max
         {
             get
             {
-        		return this._max;
+                return this._max;
             }
             set
             {
-            	this._max = value;
-            	return;
+                this._max = value;
             }
         }
         /// <summary>
@@ -84,12 +82,11 @@ namespace SOLNOTEC.Support
         {
             get
             {
-        		return this._incrementTimer;
+                return this._incrementTimer;
             }
             set
             {
-            	this._incrementTimer = value;
-            	return;
+                this._incrementTimer = value;
             }
         }
         /// <summary>
@@ -99,12 +96,11 @@ namespace SOLNOTEC.Support
         {
             get
             {
-        		return this._startTimer;
+                return this._startTimer;
             }
             set
             {
-            	this._startTimer = value;
-            	return;
+                this._startTimer = value;
             }
         }
 
@@ -291,7 +287,7 @@ namespace SOLNOTEC.Support
 
             // For example 5 in 0..10 mapped to 0..100 gives 50; the float result is truncated and
             // not clamped when value lies outside the input range.
-            return (short)(((float)(value - inLow) / (float)(inHigh - inLow)) * (outHigh - outLow) + outLow);
+            return (short)(((float)(value - inLow) / (inHigh - inLow)) * (outHigh - outLow) + outLow);
         }
         public ushort IncrementCrestron(ushort percentage)
         {
@@ -331,55 +327,51 @@ namespace SOLNOTEC.Support
                     {
                         AutoReset = false
                     };
+                    _timer.Elapsed += (o, e) =>
                     {
-                        _timer.Elapsed += (o, e) =>
+                        lock (_lock)
                         {
-                            lock (_lock)
+                            if (generation != _generation)
                             {
-                                if (generation != _generation)
-                                {
-                                    return;
-                                }
-
-                                // The second step comes when startTimer elapses; at a limit the
-                                // repeating timer never starts.
-                                if (!step(b))
-                                {
-                                    stopTimer();
-                                }
-                                else
-                                {
-                                    _timer = new Timer(incrementTimer)
-                                    {
-                                        AutoReset = true
-                                    };
-                                    {
-                                        _timer.Elapsed += (o2, e2) =>
-                                        {
-                                            lock (_lock)
-                                            {
-                                                if (generation != _generation)
-                                                {
-                                                    return;
-                                                }
-
-                                                if (!step(b))
-                                                {
-                                                    stopTimer();
-                                                }
-                                            }
-
-                                            deliver();
-                                        };
-                                        _timer.Start();
-                                    }
-                                }
+                                return;
                             }
 
-                            deliver();
-                        };
-                        _timer.Start();
-                    }
+                            // The second step comes when startTimer elapses; at a limit the
+                            // repeating timer never starts.
+                            if (!step(b))
+                            {
+                                stopTimer();
+                            }
+                            else
+                            {
+                                _timer = new Timer(incrementTimer)
+                                {
+                                    AutoReset = true
+                                };
+                                _timer.Elapsed += (o2, e2) =>
+                                {
+                                    lock (_lock)
+                                    {
+                                        if (generation != _generation)
+                                        {
+                                            return;
+                                        }
+
+                                        if (!step(b))
+                                        {
+                                            stopTimer();
+                                        }
+                                    }
+
+                                    deliver();
+                                };
+                                _timer.Start();
+                            }
+                        }
+
+                        deliver();
+                    };
+                    _timer.Start();
                 }
             }
 

@@ -68,8 +68,8 @@ namespace SOLNOTEC.Support
                 // through literally, for example "\x4" stays as is.
                 if (input[i] == '\\' && i + 3 < input.Length && input[i + 1] == 'x')
                 {
-                    int high = SOLNOTEC.Support.SOLNOTECCopy.hexDigit(input[i + 2]);
-                    int low  = SOLNOTEC.Support.SOLNOTECCopy.hexDigit(input[i + 3]);
+                    int high = hexDigit(input[i + 2]);
+                    int low  = hexDigit(input[i + 3]);
                     if (high >= 0 && low >= 0)
                     {
                         sb.Append((char)((high << 4) | low));

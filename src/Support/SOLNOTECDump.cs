@@ -6,7 +6,7 @@ namespace SOLNOTEC.Support
         #region Methods
         public static string Hex(string lead, string data)
         {
-            return Hex(lead, SOLNOTEC.Support.SOLNOTECCopy.StringToBytes(data));
+            return Hex(lead, SOLNOTECCopy.StringToBytes(data));
         }
         public static string Hex(string lead, byte[] data)
         {

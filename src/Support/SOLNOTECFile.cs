@@ -19,7 +19,7 @@ namespace SOLNOTEC.Support
         public static void checkDirectory()
         {
             onConsole?.Invoke("sdkl");
-            DirectoryInfo di = new DirectoryInfo(SOLNOTEC.Support.SOLNOTECFile.getSOLNOTECDirectory);
+            DirectoryInfo di = new DirectoryInfo(getSOLNOTECDirectory);
             if (di.Exists)
             {
                 return;
@@ -62,8 +62,7 @@ namespace SOLNOTEC.Support
             EnsureDirectory(directory);
             // The temp file sits in the same directory, so the move or replace stays on one
             // volume.
-            string tmp = Path.Combine(directory, fileName
-                                                 + SOLNOTEC.Support.SOLNOTECFile.tempExtension);
+            string tmp = Path.Combine(directory, fileName + tempExtension);
             string tgt = Path.Combine(directory, fileName);
 
             // Write the contents to a temporary file.
@@ -149,15 +148,15 @@ namespace SOLNOTEC.Support
                 return new string[0];
             }
 
-            string[] temp = System.IO.Directory.GetFiles(directory, filter);
+            string[] temp = Directory.GetFiles(directory, filter);
             int subLength = 0;
             string[] file = new string[temp.Length];
             foreach (string name in temp)
             {
                 // Leftover temp files from interrupted atomic writes are hidden from the listing.
-                if (name.EndsWith(SOLNOTEC.Support.SOLNOTECFile.tempExtension, System.StringComparison.OrdinalIgnoreCase))
+                if (name.EndsWith(tempExtension, StringComparison.OrdinalIgnoreCase))
                 {
-                    // Skip the .temp file because it shouldn't really be there.
+                    // Skip the .tmp file because it shouldn't really be there.
                     continue;
                 }
 
@@ -165,9 +164,9 @@ namespace SOLNOTEC.Support
             }
 
             // Trim the array.
-            System.Array.Resize(ref file, subLength);
+            Array.Resize(ref file, subLength);
             // Ordinal sort gives a stable order across cultures.
-            System.Array.Sort(file, System.StringComparer.Ordinal);
+            Array.Sort(file, StringComparer.Ordinal);
             return file;
         }
         #endregion
