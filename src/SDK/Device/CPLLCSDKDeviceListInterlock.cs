@@ -13,8 +13,7 @@ namespace SOLNOTEC.SDK.Device
         }
         protected override CPLLCSDKExtensionUIButtonList newList(string item, int number)
         {
-            // The format string uses only {0} and {1}, so number is passed but never printed.
-            onConsole?.Invoke(string.Format("{0}.{1} newDevice", this.getDevice().Name, item,number));
+            onConsole?.Invoke(string.Format("{0}.{1} newDevice", this.getDevice().Name, item));
             // The list gets the owner, the buttons device's coverType and the fixed value 100.
             return new CPLLCSDKExtensionUIListInterlock(this.getOwner(), this.getButtonsDevice().coverType, 100, item, number);
         }
